@@ -11,6 +11,11 @@ namespace AttendanceManagement.Application.DTOs
 
     public class GetReportResponseDto
     {
+        public const string DataSourceEfCoreFallback = "EfCoreFallback";
+        public decimal PortionsIncome { get; set; }
+        public int PatientCount { get; set; }
+        public int PatientIncome { get; set; }
+        public string? DataSource { get; set; }
         public List<ReportItemDto> Items { get; set; } = new();
     }
 }

@@ -42,11 +42,11 @@ public class AttendanceReportService : IAttendanceReportService
             {
                 AttendanceStatus status;
                 // Attendance is checked before the weekend rule, so a punch on a Saturday or
-                // Sunday still reports Present rather than Holiday.
+                // Sunday still reports Present rather than WeekOff.
                 if (attendedSet.Contains((emp.EmpId, date)))
                     status = AttendanceStatus.Present;
                 else if (date.DayOfWeek == DayOfWeek.Saturday || date.DayOfWeek == DayOfWeek.Sunday)
-                    status = AttendanceStatus.Holiday;
+                    status = AttendanceStatus.WeekOff;
                 else
                     status = AttendanceStatus.Absent;
 

@@ -103,6 +103,7 @@ public class AuthService : IAuthService
                     {
                         Id = user.Id,
                         Username = user.Username,
+                        CardUid = user.CardUid,
                         RoleId = user.RoleId,
                         RoleName = user.Role?.Name
                     }

@@ -1,7 +1,6 @@
 using AttendanceManagement.Domain.Entities;
 using AttendanceManagement.Application.DTOs;
 using AttendanceManagement.Application.Interfaces.Repositories;
-using AttendanceManagement.Infrastructure.Persistence;
 using Microsoft.EntityFrameworkCore;
 
 namespace AttendanceManagement.Infrastructure.Repositories;

@@ -41,7 +41,7 @@ namespace AttendanceManagement.Infrastructure.Repositories
         }
 
         /// <summary>Uses AsNoTracking + pagination at database level.</summary>
-        public async Task<(List<PatientMasterData> Items, int TotalCount)> GetPatientsPagedAsync(int pageNumber, int pageSize, string? search, bool showDeleted = false)
+        public async Task<(List<PatientMasterData> Patients, int TotalCount)> GetPatientsPagedAsync(int pageNumber, int pageSize, string? search, bool showDeleted = false)
         {
             // showDeleted returns only deleted rows, not deleted and active rows together.
             var query = _context.PatientMasterData.AsNoTracking()

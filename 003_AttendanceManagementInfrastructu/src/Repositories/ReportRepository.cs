@@ -22,13 +22,13 @@ namespace AttendanceManagement.Infrastructure.Repositories
                 .ToListAsync();
 
             // Query the visit-treatment junction table directly
-            var rows = await _context.PatientVisitTreatmentMapping
+            var rows = await _context.PatientVisitTreatment
                 .Where(vtm => visitIds.Contains(vtm.PatientVisitId))
                 .Select(vtm => new
                 {
-                    TreatmentId = vtm.PatientTreatmentId,
-                    TreatmentName = vtm.PatientTreatment != null
-                        ? vtm.PatientTreatment.Name : null,
+                    TreatmentId = vtm.PatientTreatmentMaster != null ? vtm.PatientTreatmentMaster.TreatmentId : null,
+                    TreatmentName = vtm.PatientTreatmentMaster != null && vtm.PatientTreatmentMaster.Treatment != null
+                        ? vtm.PatientTreatmentMaster.Treatment.TreatmentName : null,
                     PatientId = vtm.PatientVisit.PatientId,
                     ReceivedAmount = vtm.PatientVisit.ReceivedAmount,
                     VisitId = vtm.PatientVisitId
