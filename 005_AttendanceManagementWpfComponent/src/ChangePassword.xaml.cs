@@ -64,13 +64,13 @@ namespace AttendanceManagement.Wpf.Components
                     return;
                 }
 
-                // Properties are camel-cased by the options, for example "newPasswordHash"; the
+                // Properties are camel-cased by the options, for example "newPassword"; the
                 // plain password is sent in these fields.
                 var body = new
                 {
                     SecurityKey = securityKey,
-                    NewPasswordHash = newPassword,
-                    ConfirmPasswordHash = confirmPassword
+                    NewPassword = newPassword,
+                    ConfirmPassword = confirmPassword
                 };
 
                 using var client = new HttpClient();

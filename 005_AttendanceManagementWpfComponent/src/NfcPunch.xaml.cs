@@ -178,7 +178,7 @@ namespace AttendanceManagement.Wpf.Components
 
         private async Task PunchByCardUid(HttpClient client, string cardUid, int empId)
         {
-            var punchPayload = new { nfcCardUID = cardUid };
+            var punchPayload = new { cardUid = cardUid };
             var punchContent = new StringContent(JsonSerializer.Serialize(punchPayload), Encoding.UTF8, "application/json");
             var punchResp = await client.PostAsync(ApiConfig.Endpoints.NfcPunchEndpoint, punchContent);
 
@@ -247,7 +247,7 @@ namespace AttendanceManagement.Wpf.Components
             try
             {
                 using var client = CreateAuthenticatedClient();
-                var mapPayload = new { nfcCardUID = _lastCardUidForMap, empId = empId };
+                var mapPayload = new { cardUid = _lastCardUidForMap, empId = empId };
                 var mapContent = new StringContent(JsonSerializer.Serialize(mapPayload), Encoding.UTF8, "application/json");
                 var mapResp = await client.PostAsync(ApiConfig.Endpoints.NfcMap, mapContent);
 
