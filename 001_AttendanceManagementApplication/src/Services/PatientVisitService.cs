@@ -73,9 +73,9 @@ public class PatientVisitService : IPatientVisitService
         }).ToList();
     }
 
-    public async Task<DTOPagedResult> GetVisitsPagedAsync(int pageNumber, int pageSize, int? patientId)
+    public async Task<DTOPagedResult> GetVisitsPagedAsync(int pageNumber, int pageSize, int? patientId, DateOnly? fromDate, DateOnly? toDate)
     {
-        return await _visitRepo.GetVisitsPagedAsync(pageNumber, pageSize, patientId);
+        return await _visitRepo.GetVisitsPagedAsync(pageNumber, pageSize, patientId, fromDate, toDate);
     }
 
     public async Task<DTOPatientVisit?> GetVisitByIdAsync(int visitId)

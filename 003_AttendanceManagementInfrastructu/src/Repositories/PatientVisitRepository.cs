@@ -44,10 +44,11 @@ namespace AttendanceManagement.Infrastructure.Repositories
         {
             // Visit id is the last sort key, so visits with the same date and time still come back
             // in a fixed order.
+            // SQLite cannot order by a TimeSpan; its stored text (hh:mm:ss.fffffff) sorts the same.
             return await _context.PatientVisit
                 .Where(v => !v.IsDeleted)
                 .OrderByDescending(v => v.VisitDate)
-                .ThenByDescending(v => v.VisitTime)
+                .ThenByDescending(v => v.VisitTime.ToString())
                 .ThenByDescending(v => v.Id)
                 .ToListAsync();
         }
@@ -62,7 +63,7 @@ namespace AttendanceManagement.Infrastructure.Repositories
             var visits = await _context.PatientVisit
                 .Where(v => !v.IsDeleted)
                 .OrderByDescending(v => v.VisitDate)
-                .ThenByDescending(v => v.VisitTime)
+                .ThenByDescending(v => v.VisitTime.ToString())
                 .ThenByDescending(v => v.Id)
                 .ToListAsync();
 
@@ -96,11 +97,15 @@ namespace AttendanceManagement.Infrastructure.Repositories
         /// <param name="pageNumber">Current page number.</param>
         /// <param name="pageSize">Records per page.</param>
         /// <param name="patientId">Optional patient ID to filter visits for a specific patient.</param>
+        /// <param name="fromDate">Optional first visit date, inclusive.</param>
+        /// <param name="toDate">Optional last visit date, inclusive.</param>
         /// <returns>Paginated <see cref="DTOPagedResult"/>.</returns>
         public async Task<DTOPagedResult> GetVisitsPagedAsync(
             int pageNumber,
             int pageSize,
-            int? patientId = null)
+            int? patientId = null,
+            DateOnly? fromDate = null,
+            DateOnly? toDate = null)
         {
             // AsNoTracking fits here because the rows are only read and projected to DTOs.
             var query = _context.PatientVisit
@@ -111,6 +116,8 @@ namespace AttendanceManagement.Infrastructure.Repositories
             {
                 query = query.Where(v => v.PatientId == patientId.Value);
             }
+            if (fromDate.HasValue) query = query.Where(v => v.VisitDate >= fromDate.Value);
+            if (toDate.HasValue) query = query.Where(v => v.VisitDate <= toDate.Value);
 
             // The count is taken before paging, with the same filters, so TotalCount covers every
             // matching visit and not just this page.
@@ -118,7 +125,7 @@ namespace AttendanceManagement.Infrastructure.Repositories
 
             var items = await query
                 .OrderByDescending(v => v.VisitDate)
-                .ThenByDescending(v => v.VisitTime)
+                .ThenByDescending(v => v.VisitTime.ToString())
                 .ThenByDescending(v => v.Id)
                 .Skip((pageNumber - 1) * pageSize)
                 .Take(pageSize)
@@ -129,7 +136,7 @@ namespace AttendanceManagement.Infrastructure.Repositories
                     VisitDate      = v.VisitDate,
                     VisitTime      = v.VisitTime,
                     PatientName    = v.Patient.Name,
-                    CardUid        = v.Patient.UId.ToString(),
+                    CardUid        = _context.PatientNfcCardMapping.Where(m => m.PatientId == v.PatientId).Select(m => m.Uid).FirstOrDefault(),
                     TotalAmount    = v.TotalAmount,
                     ReceivedAmount = v.ReceivedAmount,
                     Balance        = v.Balance,

@@ -12,9 +12,10 @@ namespace AttendanceManagement.Application.Interfaces.Repositories
         Task<List<PatientVisit>> GetAllVisitsAsync();
         Task<List<(PatientVisit Visit, string? PatientName, string? CardUid)>> GetEnrichedVisitsAsync();
         /// <summary>
-        /// Filters by patient when patientId is given.
+        /// Filters by patient when patientId is given, and by VisitDate (inclusive) when fromDate or
+        /// toDate is given.
         /// </summary>
-        Task<DTOPagedResult> GetVisitsPagedAsync(int pageNumber, int pageSize, int? patientId = null);
+        Task<DTOPagedResult> GetVisitsPagedAsync(int pageNumber, int pageSize, int? patientId = null, DateOnly? fromDate = null, DateOnly? toDate = null);
         Task<PatientVisit> GetVisitByIdAsync(int visitId);
         Task<bool> ExistsAsync(int visitId);
         /// <summary>

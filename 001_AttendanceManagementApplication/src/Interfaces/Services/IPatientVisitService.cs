@@ -12,9 +12,10 @@ namespace AttendanceManagement.Application.Interfaces.Services
         Task<DTOPatientVisit> AddVisitAsync(int patientId);
         Task<List<DTOPatientVisit>> GetAllVisitsAsync();
         /// <summary>
-        /// A null patientId pages visits across all patients.
+        /// A null patientId pages visits across all patients; fromDate and toDate, when given, bound
+        /// VisitDate inclusively.
         /// </summary>
-        Task<DTOPagedResult> GetVisitsPagedAsync(int pageNumber, int pageSize,int? patientId = null);
+        Task<DTOPagedResult> GetVisitsPagedAsync(int pageNumber, int pageSize,int? patientId = null, DateOnly? fromDate = null, DateOnly? toDate = null);
         Task<DTOPatientVisit> GetVisitByIdAsync(int visitId);
         Task<bool> DeleteVisitByIdAsync(int visitId);
     }
