@@ -32,6 +32,13 @@ public class ApiFactory : WebApplicationFactory<Program>
         return client;
     }
 
+    /// <summary>Asserts a 200 and reads the JSON body.</summary>
+    public static async Task<JsonElement> JsonAsync(HttpResponseMessage response)
+    {
+        Assert.Equal(System.Net.HttpStatusCode.OK, response.StatusCode);
+        return await response.Content.ReadFromJsonAsync<JsonElement>();
+    }
+
     /// <summary>Runs an action on the API's own database context.</summary>
     public async Task WithDbAsync(Func<AppDbContext, Task> action)
     {

@@ -2,6 +2,8 @@ using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
 
+using static AttendanceManagement.Tests.ApiFactory;
+
 namespace AttendanceManagement.Tests;
 
 public class AuthTests : IClassFixture<ApiFactory>
@@ -9,12 +11,6 @@ public class AuthTests : IClassFixture<ApiFactory>
     private readonly ApiFactory _factory;
 
     public AuthTests(ApiFactory factory) => _factory = factory;
-
-    private static async Task<JsonElement> JsonAsync(HttpResponseMessage response)
-    {
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        return await response.Content.ReadFromJsonAsync<JsonElement>();
-    }
 
     private Task<HttpResponseMessage> LoginAsync(HttpClient client, string username, string password) =>
         client.PostAsJsonAsync("/api/Auth/login", new { Username = username, PasswordHash = password });

@@ -4,6 +4,8 @@ using System.Text.Json;
 using AttendanceManagement.Domain.Entities;
 using AttendanceManagement.Domain.Enums;
 
+using static AttendanceManagement.Tests.ApiFactory;
+
 namespace AttendanceManagement.Tests;
 
 public class EmployeeTests : IClassFixture<ApiFactory>
@@ -11,12 +13,6 @@ public class EmployeeTests : IClassFixture<ApiFactory>
     private readonly ApiFactory _factory;
 
     public EmployeeTests(ApiFactory factory) => _factory = factory;
-
-    private static async Task<JsonElement> JsonAsync(HttpResponseMessage response)
-    {
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        return await response.Content.ReadFromJsonAsync<JsonElement>();
-    }
 
     private static async Task<int> AddEmployeeAsync(HttpClient client, string name) =>
         (await JsonAsync(await client.PostAsJsonAsync("/api/Employee", new { EmpName = name, PhoneNumber = "555", Email = "e@x" }))).GetProperty("empId").GetInt32();

@@ -7,6 +7,8 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.AspNetCore.Hosting;
 
+using static AttendanceManagement.Tests.ApiFactory;
+
 namespace AttendanceManagement.Tests;
 
 public class PatientTests : IClassFixture<ApiFactory>
@@ -14,12 +16,6 @@ public class PatientTests : IClassFixture<ApiFactory>
     private readonly ApiFactory _factory;
 
     public PatientTests(ApiFactory factory) => _factory = factory;
-
-    private static async Task<JsonElement> JsonAsync(HttpResponseMessage response)
-    {
-        Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-        return await response.Content.ReadFromJsonAsync<JsonElement>();
-    }
 
     private static async Task<int> AddPatientAsync(HttpClient client, string name) =>
         (await JsonAsync(await client.PostAsJsonAsync("/api/Patient", new { name, phoneNumber1 = "98450", gender = "F", dob = "1990-05-01" })))
