@@ -27,6 +27,7 @@ namespace AttendanceManagement.Wpf.Components
 
         private async void Punch_Click(object sender, RoutedEventArgs e)
         {
+            if (!BtnPunch.IsEnabled) return;
             if (!int.TryParse(PatientIdBox.Text?.Trim(), out var patientId))
             {
                 MessageBox.Show("Please enter a valid Patient ID.", "Patient ID required", MessageBoxButton.OK, MessageBoxImage.Information);

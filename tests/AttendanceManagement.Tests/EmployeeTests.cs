@@ -82,6 +82,10 @@ public class EmployeeTests : IClassFixture<ApiFactory>
         Assert.Equal(first.GetProperty("id").GetInt32(), second.GetProperty("id").GetInt32());
         Assert.Equal(first.GetProperty("punchInTime").GetString(), second.GetProperty("punchInTime").GetString());
         Assert.True(TimeSpan.Parse(second.GetProperty("punchOutTime").GetString()!) >= TimeSpan.Parse(first.GetProperty("punchInTime").GetString()!));
+
+        // A replacement card: the list still loads and shows the employee's most recently mapped card.
+        Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/api/EmployeeAttendance/nfc/map", new { cardUid = "04AABBCD", empId })).StatusCode);
+        Assert.Equal("04AABBCD", (await JsonAsync(await client.GetAsync("/api/Employee"))).EnumerateArray().Single(e => e.GetProperty("empId").GetInt32() == empId).GetProperty("cardId").GetString());
     }
 
     [Fact]

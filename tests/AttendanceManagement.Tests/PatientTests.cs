@@ -31,7 +31,7 @@ public class PatientTests : IClassFixture<ApiFactory>
         var id = await AddPatientAsync(client, "Asha Rao");
         var open = _factory.CreateClient();
 
-        var byName = await JsonAsync(await open.GetAsync("/api/Patient/paged?pageNumber=1&pageSize=10&search=Asha&searchFields=name"));
+        var byName = await JsonAsync(await open.GetAsync("/api/Patient/paged?pageNumber=1&pageSize=10&search=asha"));
         Assert.Equal(1, byName.GetProperty("totalCount").GetInt32());
         Assert.Equal(id, byName.GetProperty("patientMasterData")[0].GetProperty("patientId").GetInt32());
 

@@ -32,11 +32,10 @@ public class NfcCardMappingRepository : INfcCardMappingRepository
             return new Dictionary<int, string>();
         var list = await _context.NfcCardMapping
             .Where(m => empIds.Contains(m.EmpId))
-            .Select(m => new { m.EmpId, m.Uid })
+            .Select(m => new { m.EmpId, m.Uid, m.UpdatedDate })
             .ToListAsync();
-        // ToDictionary throws if one employee has more than one mapped card, since EmpId becomes
-        // the key.
-        return list.ToDictionary(m => m.EmpId, m => m.Uid);
+        // An employee with several cards gets the most recently mapped one.
+        return list.GroupBy(m => m.EmpId).ToDictionary(g => g.Key, g => g.MaxBy(m => m.UpdatedDate)!.Uid);
     }
 
     public async Task<NfcCardMapping> AddOrUpdateAsync(NfcCardMapping mapping)

@@ -53,7 +53,7 @@ namespace AttendanceManagement.Infrastructure.Repositories
                 // Matching on the id text also finds partial ids: "12" matches 12, 112 and 120.
                 query = query.Where(p =>
                     p.PatientId.ToString().Contains(searchText) ||
-                    (p.Name != null && p.Name.Contains(searchText)) ||
+                    (p.Name != null && p.Name.ToLower().Contains(searchText.ToLower())) ||
                     (p.PhoneNumber1 != null && p.PhoneNumber1.Contains(searchText)));
             }
 

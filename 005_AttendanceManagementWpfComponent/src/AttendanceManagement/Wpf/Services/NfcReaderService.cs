@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
@@ -10,7 +11,8 @@ namespace AttendanceManagement.Wpf.Services
     /// Reads NFC card UIDs through the system's PC/SC API (winscard.dll); the card reader itself is
     /// a device outside this program. A background loop polls every reader for a card and reads its
     /// UID with the GET DATA command (FF CA 00 00 00). Events come on the dispatcher of the thread
-    /// that called Start, so handlers may touch controls; none is raised after Stop.
+    /// that called Start, so handlers may touch controls; none is raised after Stop. Of the started
+    /// instances, only the most recently started one raises CardDetected.
     /// </summary>
     public class NfcReaderService
     {
@@ -23,11 +25,13 @@ namespace AttendanceManagement.Wpf.Services
 
         private CancellationTokenSource? _cts;
         private Dispatcher? _dispatcher;
+        private static readonly List<NfcReaderService> Running = new();
 
         public void Start()
         {
             if (_cts != null) return;
             _dispatcher = Dispatcher.CurrentDispatcher;
+            Running.Add(this);
             _cts = new CancellationTokenSource();
             var token = _cts.Token;
             Task.Run(() => Poll(token));
@@ -37,6 +41,7 @@ namespace AttendanceManagement.Wpf.Services
         {
             _cts?.Cancel();
             _cts = null;
+            Running.Remove(this);
         }
 
         private void Poll(CancellationToken token)
@@ -130,7 +135,7 @@ namespace AttendanceManagement.Wpf.Services
         private void Raise(CancellationToken token, bool cardDetected, string value) =>
             _dispatcher!.InvokeAsync(() =>
             {
-                if (!token.IsCancellationRequested)
+                if (!token.IsCancellationRequested && (!cardDetected || Running[^1] == this))
                     (cardDetected ? CardDetected : StatusChanged)?.Invoke(this, value);
             });
 
