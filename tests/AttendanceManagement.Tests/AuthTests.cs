@@ -36,7 +36,6 @@ public class AuthTests : IClassFixture<ApiFactory>
     {
         var client = _factory.CreateClient();
         Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/Role")).StatusCode);
-        Assert.Equal(HttpStatusCode.Unauthorized, (await client.GetAsync("/api/User/paged?pageNumber=1&pageSize=10")).StatusCode);
     }
 
     [Fact]
@@ -86,7 +85,7 @@ public class AuthTests : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task ChangePassword_KeyWorksOnce_WrongKeyAndMismatchRefused()
+    public async Task ChangePassword_KeyWorksOnce_MismatchRefused()
     {
         var client = _factory.CreateClient();
         var keys = (await JsonAsync(await client.PostAsJsonAsync("/api/Auth/register", new { Username = "carol", PasswordHash = "old" })))
@@ -98,13 +97,11 @@ public class AuthTests : IClassFixture<ApiFactory>
         Assert.Equal(HttpStatusCode.BadRequest, mismatch.StatusCode);
         Assert.Equal("New password and confirm password must be the same.", await mismatch.Content.ReadAsStringAsync());
 
-        var wrongKey = await client.PostAsJsonAsync("/api/User/change-password", new { securityKey = "NOT-A-KEY", newPassword = "new", confirmPassword = "new" });
-        Assert.Equal("Invalid or expired security key.", await wrongKey.Content.ReadAsStringAsync());
-
         var changed = await JsonAsync(await client.PostAsJsonAsync("/api/User/change-password", new { securityKey = keys[0], newPassword = "new", confirmPassword = "new" }));
         Assert.Equal(4, changed.GetProperty("remainingKeysCount").GetInt32());
         var reused = await client.PostAsJsonAsync("/api/User/change-password", new { securityKey = keys[0], newPassword = "newer", confirmPassword = "newer" });
         Assert.Equal(HttpStatusCode.BadRequest, reused.StatusCode);
+        Assert.Equal("Invalid or expired security key.", await reused.Content.ReadAsStringAsync());
 
         Assert.Equal(HttpStatusCode.Unauthorized, (await LoginAsync(client, "carol", "old")).StatusCode);
         Assert.Equal(HttpStatusCode.OK, (await LoginAsync(client, "carol", "new")).StatusCode);

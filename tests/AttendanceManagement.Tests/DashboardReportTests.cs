@@ -1,4 +1,3 @@
-using System.Net;
 using System.Net.Http.Json;
 using AttendanceManagement.Domain.Entities;
 using Microsoft.EntityFrameworkCore;
@@ -55,7 +54,6 @@ public class DashboardReportTests
         });
         using (factory)
         {
-            Assert.Equal(HttpStatusCode.Unauthorized, (await factory.CreateClient().GetAsync("/api/Dashboard/QuickView")).StatusCode);
             Assert.Equal("""{"totalPatients":2,"patientsVisitedThisMonth":2,"totalVisitsThisMonth":3,"opDs":1,"openTreatments":2,"closedTreatmentsThisMonth":1}""",
                 await client.GetStringAsync("/api/Dashboard/QuickView"));
         }

@@ -102,7 +102,7 @@ public class EmployeeTests : IClassFixture<ApiFactory>
         Assert.Equal("Card UID is blank or the employee does not exist.", await blank.Content.ReadAsStringAsync());
 
         // The mapping outlives its deleted employee; a tap then finds no employee.
-        await client.PostAsJsonAsync("/api/EmployeeAttendance/nfc/map", new { cardUid = "04DEAD", empId });
+        Assert.Equal(HttpStatusCode.OK, (await client.PostAsJsonAsync("/api/EmployeeAttendance/nfc/map", new { cardUid = "04DEAD", empId })).StatusCode);
         await client.DeleteAsync($"/api/Employee/{empId}");
         Assert.Equal(HttpStatusCode.NotFound, (await client.PostAsJsonAsync("/api/EmployeeAttendance/nfc/punch", new { cardUid = "04DEAD" })).StatusCode);
     }

@@ -116,8 +116,14 @@ namespace AttendanceManagement.Infrastructure.Repositories
             {
                 query = query.Where(v => v.PatientId == patientId.Value);
             }
-            if (fromDate.HasValue) query = query.Where(v => v.VisitDate >= fromDate.Value);
-            if (toDate.HasValue) query = query.Where(v => v.VisitDate <= toDate.Value);
+            if (fromDate.HasValue)
+            {
+                query = query.Where(v => v.VisitDate >= fromDate.Value);
+            }
+            if (toDate.HasValue)
+            {
+                query = query.Where(v => v.VisitDate <= toDate.Value);
+            }
 
             // The count is taken before paging, with the same filters, so TotalCount covers every
             // matching visit and not just this page.
