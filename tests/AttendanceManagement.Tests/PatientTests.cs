@@ -1,6 +1,7 @@
 using System.Net;
 using System.Net.Http.Json;
 using System.Text.Json;
+using AttendanceManagement.Application.Interfaces.Repositories;
 using AttendanceManagement.Domain.Entities;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
@@ -70,7 +71,7 @@ public class PatientTests : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task MapCard_LogsStepsUnderOneTrace_OtherPatientIsConflict_UnknownPatientIsBadRequest()
+    public async Task MapCard_LogsStepsUnderOneTrace_OtherPatientIsConflict_UnknownPatientIsBadRequest_NewCardReplacesOld()
     {
         var client = await _factory.CreateAuthorizedClientAsync();
         var first = await AddPatientAsync(client, "Meena");
@@ -88,6 +89,11 @@ public class PatientTests : IClassFixture<ApiFactory>
         Assert.Equal(HttpStatusCode.Conflict, taken.StatusCode);
         Assert.False(string.IsNullOrWhiteSpace(await taken.Content.ReadAsStringAsync()));
         Assert.Equal(HttpStatusCode.BadRequest, (await MapAsync(client, "CARD-NEW", 9999)).StatusCode);
+
+        using (var scope = _factory.Services.CreateScope())
+            await scope.ServiceProvider.GetRequiredService<IPatientNfcCardMappingRepository>().AddOrUpdateAsync(new PatientNfcCardMapping { Uid = "CARD-NEXT", PatientId = first });
+        var meena = (await JsonAsync(await client.GetAsync("/api/Patient"))).EnumerateArray().Single(p => p.GetProperty("patientId").GetInt32() == first);
+        Assert.Equal("CARD-NEXT", meena.GetProperty("cardUid").GetString());
     }
 
     [Fact]

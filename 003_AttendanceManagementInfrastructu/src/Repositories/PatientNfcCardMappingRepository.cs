@@ -37,6 +37,11 @@ namespace AttendanceManagement.Infrastructure.Repositories
 
             var now = DateTime.UtcNow;
 
+            // A patient keeps one card: any other card of this patient is unmapped first.
+            var existingByPatient = await GetByPatientIdAsync(mapping.PatientId);
+            if (existingByPatient != null && existingByPatient.Uid != mapping.Uid)
+                _context.PatientNfcCardMapping.Remove(existingByPatient);
+
             if (existing == null)
             {
                 mapping.CreatedDate = now;
