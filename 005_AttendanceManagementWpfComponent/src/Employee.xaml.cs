@@ -67,20 +67,16 @@ namespace AttendanceManagement.Wpf.Components
                     TxtLastCardUid.Text = $"Card: {cardUid}";
                     TxtLastCardUid.Visibility = Visibility.Visible;
                 }
-                // LoadEmployees is async void and returns at its first await. The finally block
-                // therefore clears the flag before the request completes, so the flag only covers
-                // the synchronous part of this handler.
+                // LoadEmployees is async void and returns at its first await. It clears the flag
+                // when the card's request is done, so a tap during that request is ignored.
                 LoadEmployees(cardUid: cardUid);
             }
             catch (Exception ex)
             {
                 // LoadEmployees catches its own exceptions, so this only sees failures thrown
                 // before its first await or from the label update.
-                MessageBox.Show($"Request failed: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            finally
-            {
                 _nfcProcessing = false;
+                MessageBox.Show($"Request failed: {ex.Message}", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -132,6 +128,10 @@ namespace AttendanceManagement.Wpf.Components
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Exception", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                if (cardUid != null) _nfcProcessing = false;
             }
         }
 

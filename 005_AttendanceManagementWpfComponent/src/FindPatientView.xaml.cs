@@ -84,14 +84,10 @@ namespace AttendanceManagement.Wpf.Components
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Request failed: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
-            }
-            finally
-            {
-                // The flag is cleared as soon as the load has been queued, not when it finishes.
-                // It therefore blocks only a card event that re-enters while this handler is still
-                // running, and not one that arrives during an earlier fetch.
+                // LoadPage clears the flag when the card's fetch is done, so a card event that
+                // arrives during that fetch is ignored.
                 _nfcProcessing = false;
+                MessageBox.Show("Request failed: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
 
@@ -196,6 +192,10 @@ namespace AttendanceManagement.Wpf.Components
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, "Exception", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                if (cardUid != null) _nfcProcessing = false;
             }
         }
 

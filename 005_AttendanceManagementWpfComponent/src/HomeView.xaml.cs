@@ -403,7 +403,9 @@ public partial class HomeView : UserControl
             // legend even when slices are skipped. With more than 5 types the colours repeat.
             var color = PieColors[i % PieColors.Length];
             double a1 = (startAngle - 90) * Math.PI / 180;
-            double a2 = (startAngle + sweep - 90) * Math.PI / 180;
+            // A lone slice stops just short of the full circle: an arc that ends where it starts
+            // draws nothing.
+            double a2 = (startAngle + Math.Min(sweep, 359.99) - 90) * Math.PI / 180;
             const double cx = 140, cy = 140, r = 115;
             double x1 = cx + r * Math.Cos(a1), y1 = cy + r * Math.Sin(a1);
             double x2 = cx + r * Math.Cos(a2), y2 = cy + r * Math.Sin(a2);

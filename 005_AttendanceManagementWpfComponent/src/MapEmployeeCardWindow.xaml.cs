@@ -107,6 +107,9 @@ namespace AttendanceManagement.Wpf.Components
                 return;
             }
 
+            // The button stays off while the request runs, and comes back on only while an
+            // unmapped card is still waiting.
+            BtnMapCard.IsEnabled = false;
             try
             {
                 using var client = CreateClient();
@@ -147,6 +150,10 @@ namespace AttendanceManagement.Wpf.Components
             catch (Exception ex)
             {
                 MessageBox.Show("Request failed: " + ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+            finally
+            {
+                BtnMapCard.IsEnabled = _lastCardUid != null;
             }
         }
 

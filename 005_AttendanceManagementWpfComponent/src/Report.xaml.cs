@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -132,8 +133,8 @@ namespace AttendanceManagement.Wpf.Components
             {
                 var request = new GetReportRequest
                 {
-                    StartDate = startDate.Value.ToString("yyyy-MM-dd"),
-                    EndDate = endDate.Value.ToString("yyyy-MM-dd")
+                    StartDate = startDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture),
+                    EndDate = endDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)
                 };
                 var json = JsonSerializer.Serialize(request, JsonOptions);
                 using var client = CreateClient();

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 namespace AttendanceManagement.Wpf.Config
 {
@@ -75,8 +76,8 @@ namespace AttendanceManagement.Wpf.Config
                 if (patientId.HasValue) url += "&patientId=" + patientId.Value;
                 // Only the date part is sent and the time of day is dropped, so 2024-03-05 14:30
                 // becomes "2024-03-05".
-                if (fromDate.HasValue) url += "&fromDate=" + fromDate.Value.ToString("yyyy-MM-dd");
-                if (toDate.HasValue) url += "&toDate=" + toDate.Value.ToString("yyyy-MM-dd");
+                if (fromDate.HasValue) url += "&fromDate=" + fromDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
+                if (toDate.HasValue) url += "&toDate=" + toDate.Value.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 return url;
             }
             public static string PatientTreatment     => BaseUrl + "/api/PatientTreatment";
