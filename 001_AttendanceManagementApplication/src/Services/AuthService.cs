@@ -76,8 +76,7 @@ public class AuthService : IAuthService
         var existingUser = await _authRepository.GetByUsernameAsync(dto.Username);
         if (existingUser != null) return null;
 
-        var result = await _authRepository.AddUserAsync(dto);
-        return result;
+        return await _authRepository.AddUserAsync(dto);
     }
 
     /// <summary>

@@ -68,7 +68,6 @@ public class CardMappingService : ICardMappingService
             return null;
 
         // Punch In/Out via existing service
-        var attendance = await _employeeAttendanceService.AddAttendanceAsync(empId.Value);
-        return attendance;
+        return await _employeeAttendanceService.AddAttendanceAsync(empId.Value);
     }
 }

@@ -29,14 +29,9 @@ public class DepartmentService : IDepartmentService
     /// <summary>
     /// Null when the department is not found; otherwise the repository result as is.
     /// </summary>
-    public async Task<DTODepartment?> GetDepartmentByIdAsync(int DepartmentID)
+    public async Task<DTODepartment?> GetDepartmentByIdAsync(int id)
     {
-        var dept =  await _departmentRepository.GetDepartmentByIdAsync(DepartmentID);
-        if(dept != null)
-        {
-            return dept;
-        }
-        return null;
+        return await _departmentRepository.GetDepartmentByIdAsync(id);
     }
 
     /// <summary>

@@ -110,8 +110,8 @@ public class PatientCardMappingService : IPatientCardMappingService
         // by the upsert below; only a patient who still loads blocks the remap.
         if (existingMapping is not null && existingMapping.PatientId != patientId)
         {
-            var mappedPatientExists = await _patientRepo.GetPatientByIdAsync(existingMapping.PatientId);
-            if (mappedPatientExists is not null)
+            var mappedPatient = await _patientRepo.GetPatientByIdAsync(existingMapping.PatientId);
+            if (mappedPatient is not null)
             {
                 return MapCardResult.CardAlreadyMappedToOtherPatient;
             }

@@ -101,21 +101,21 @@ public class PatientService : IPatientService
 
     public async Task<bool> UpdatePatientAsync(PatientMasterDataDTO patientDto)
     {
-        var exPatient = await _patientRepository.GetPatientByIdAsync(patientDto.PatientId);
-        if (exPatient is null)
+        var existingPatient = await _patientRepository.GetPatientByIdAsync(patientDto.PatientId);
+        if (existingPatient is null)
             return false;
 
-        exPatient.Name = patientDto.Name;
-        exPatient.Address = patientDto.Address;
-        exPatient.PhoneNumber1 = patientDto.PhoneNumber1;
-        exPatient.PhoneNumber2 = patientDto.PhoneNumber2;
-        exPatient.DOB = patientDto.DOB;
+        existingPatient.Name = patientDto.Name;
+        existingPatient.Address = patientDto.Address;
+        existingPatient.PhoneNumber1 = patientDto.PhoneNumber1;
+        existingPatient.PhoneNumber2 = patientDto.PhoneNumber2;
+        existingPatient.DOB = patientDto.DOB;
         // Age is stored from the new DOB; a null DOB stores 0.
-        exPatient.Age = CalculateAgeFromDob(patientDto.DOB);
-        exPatient.Gender = patientDto.Gender;
-        exPatient.Email = patientDto.Email;
+        existingPatient.Age = CalculateAgeFromDob(patientDto.DOB);
+        existingPatient.Gender = patientDto.Gender;
+        existingPatient.Email = patientDto.Email;
 
-        await _patientRepository.UpdatePatientAsync(exPatient);
+        await _patientRepository.UpdatePatientAsync(existingPatient);
         return true;
     }
 

@@ -18,26 +18,26 @@ public class RoleService : IRoleService
 
     public async Task<DTORole> AddRoleAsync(DTORole roleDto)
     {
-        return await this._roleRepository.AddRoleAsync(roleDto);
+        return await _roleRepository.AddRoleAsync(roleDto);
     }
 
     public async Task<List<DTORole>> GetAllRoleAsync()
     {
-        return await this._roleRepository.GetAllRoleAsync();
+        return await _roleRepository.GetAllRoleAsync();
     }
 
     public async Task<DTORole?> GetRoleByIdAsync(int id)
     {
-        return await this._roleRepository.GetRoleByIdAsync(id);
+        return await _roleRepository.GetRoleByIdAsync(id);
     }
 
     public async Task<bool> UpdateRoleAsync(DTORole roleDto)
     {
-        return await this._roleRepository.UpdateRoleAsync(roleDto);
+        return await _roleRepository.UpdateRoleAsync(roleDto);
     }
 
     public async Task<bool> DeleteRoleAsync(int id)
     {
-        return await this._roleRepository.DeleteRoleAsync(id);
+        return await _roleRepository.DeleteRoleAsync(id);
     }
 }

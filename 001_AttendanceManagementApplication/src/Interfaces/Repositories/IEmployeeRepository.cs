@@ -11,7 +11,7 @@ namespace AttendanceManagement.Application.Interfaces.Repositories
         Task<EmployeeMasterData> AddEmployeeAsync(EmployeeMasterDataDTO employeeDto);
         Task<List<EmployeeMasterData>> GetAllEmployeesAsync();
         Task<EmployeeMasterData> GetEmployeeByIdAsync(int empId);
-        Task UpdateEmployeeAsync(EmployeeMasterData employeeDto);
+        Task UpdateEmployeeAsync(EmployeeMasterData employee);
         Task<bool> DeleteEmployeeAsync(int id);
     }
 }
