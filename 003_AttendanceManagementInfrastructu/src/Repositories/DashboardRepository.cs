@@ -111,7 +111,7 @@ public class DashboardRepository : IDashboardRepository
     /// </summary>
     public async Task<List<PatientsVisitedByMonthDto>> GetPatientsVisitedByMonthAsync()
     {
-        var monthlyData = await _context.PatientVisit
+        return await _context.PatientVisit
             .AsNoTracking()
             .Where(visit => !visit.IsDeleted)
             .GroupBy(visit => new { visit.VisitDate.Year, visit.VisitDate.Month })
@@ -124,8 +124,6 @@ public class DashboardRepository : IDashboardRepository
             .OrderBy(dto => dto.Year)
             .ThenBy(dto => dto.Month)
             .ToListAsync();
-
-        return monthlyData;
     }
 
     /// <summary>
@@ -138,7 +136,7 @@ public class DashboardRepository : IDashboardRepository
         var firstDay = new DateOnly(year, month, 1);
         var lastDay = firstDay.AddMonths(1).AddDays(-1);
 
-        var dailyData = await _context.PatientVisit
+        return await _context.PatientVisit
             .AsNoTracking()
             .Where(visit => !visit.IsDeleted 
                         && visit.VisitDate >= firstDay 
@@ -151,8 +149,6 @@ public class DashboardRepository : IDashboardRepository
             })
             .OrderBy(dto => dto.Day)
             .ToListAsync();
-
-        return dailyData;
     }
 
     public async Task<List<DayCountDto>> GetOpdsByDayAsync(int year, int month)
@@ -177,7 +173,7 @@ public class DashboardRepository : IDashboardRepository
         var opdIdStr = opdTreatmentId.Value.ToString();
 
         // Get PatientVisitTreatments that have OPD in Treatments field, grouped by day
-        var dailyData = await _context.PatientVisitTreatment
+        return await _context.PatientVisitTreatment
             .AsNoTracking()
             .Where(visitTreatment => visitTreatment.PatientVisit != null
                                   && !visitTreatment.PatientVisit.IsDeleted
@@ -198,8 +194,6 @@ public class DashboardRepository : IDashboardRepository
             })
             .OrderBy(dto => dto.Day)
             .ToListAsync();
-
-        return dailyData;
     }
 
     /// <summary>
@@ -232,7 +226,7 @@ public class DashboardRepository : IDashboardRepository
             .ToDictionaryAsync(treatment => treatment.Id, treatment => treatment.TreatmentName ?? "Unknown");
 
         // Calculate percentages and map to DTOs
-        var result = groupedData
+        return groupedData
             .Select(groupItem => new TreatmentShareDto
             {
                 TreatmentName = names.GetValueOrDefault(groupItem.TreatmentId, "Unknown"),
@@ -241,8 +235,6 @@ public class DashboardRepository : IDashboardRepository
             })
             .OrderByDescending(dto => dto.Count)
             .ToList();
-
-        return result;
     }
 
     /// <summary>
@@ -295,7 +287,7 @@ public class DashboardRepository : IDashboardRepository
             .ToDictionaryAsync(treatment => treatment.Id, treatment => treatment.TreatmentName ?? "Unknown");
 
         // Calculate percentages and map to DTOs
-        var result = groupedData
+        return groupedData
             .Select(groupItem => new TreatmentShareDto
             {
                 TreatmentName = names.GetValueOrDefault(groupItem.TreatmentId, "Unknown"),
@@ -304,7 +296,5 @@ public class DashboardRepository : IDashboardRepository
             })
             .OrderByDescending(dto => dto.Count)
             .ToList();
-
-        return result;
     }
 }

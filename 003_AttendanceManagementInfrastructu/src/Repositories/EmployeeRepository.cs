@@ -38,24 +38,22 @@ namespace AttendanceManagement.Infrastructure.Repositories
             // Loads all rows as tracked entities, then copies them into new untracked objects with
             // the same four fields.
             var employees = await _context.EmployeeMasterData.ToListAsync();
-            var employeeDtos = new List<EmployeeMasterData>();
+            var copies = new List<EmployeeMasterData>();
             foreach (var e in employees)
             {
                 // Any property beyond EmpId, EmpName, PhoneNumber and Email is left at its default
                 // in the returned objects.
-                var dto = new EmployeeMasterData
+                copies.Add(new EmployeeMasterData
                 {
                     EmpId = e.EmpId,
                     EmpName = e.EmpName,
                     PhoneNumber = e.PhoneNumber,
                     Email = e.Email
                    
-                };
-
-                employeeDtos.Add(dto);
+                });
             }
 
-            return employeeDtos;
+            return copies;
         }
 
         public async Task<EmployeeMasterData?> GetEmployeeByIdAsync(int empId)

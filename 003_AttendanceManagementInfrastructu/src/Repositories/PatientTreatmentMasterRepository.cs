@@ -6,8 +6,8 @@ using Microsoft.EntityFrameworkCore;
 namespace AttendanceManagement.Infrastructure.Repositories;
 
 /// <summary>
-/// Repository for patient_treatment_master table.
-/// PatientId comes from patient_visit.PatientId; Id = master_id for drill-in.
+/// Repository for the PatientTreatmentMaster table.
+/// PatientId comes from patientVisit.PatientId; Id is the master id used for drill-in.
 /// </summary>
 public class PatientTreatmentMasterRepository : IPatientTreatmentMasterRepository
 {
@@ -120,25 +120,24 @@ public class PatientTreatmentMasterRepository : IPatientTreatmentMasterRepositor
             .OrderByDescending(x => x.Id)
             .FirstOrDefaultAsync();
 
-        var t = latestTreatment;
         // Returns null when the course has no visit treatments yet, so the caller has nothing to
         // prefill.
-        if (t == null) return null;
+        if (latestTreatment == null) return null;
 
-        var visit = await _context.PatientVisit.AsNoTracking().FirstOrDefaultAsync(v => v.Id == t.PatientVisitId);
+        var visit = await _context.PatientVisit.AsNoTracking().FirstOrDefaultAsync(v => v.Id == latestTreatment.PatientVisitId);
 
         return new PatientTreatmentResponseDto
         {
-            Id = t.Id,
-            PatientVisitId = t.PatientVisitId,
-            DoctorComment = t.DoctorComment,
-            PatientFeedback = t.PatientFeedback,
-            Allergies = t.Allergies,
-            MapXray = t.MapXray,
-            MapPrescription = t.MapPrescription,
-            XrayFileName = string.IsNullOrEmpty(t.MapXray) ? null : "X-Ray image",
-            PrescriptionFileName = string.IsNullOrEmpty(t.MapPrescription) ? null : "Prescription image",
-            Treatments = t.Treatments,
+            Id = latestTreatment.Id,
+            PatientVisitId = latestTreatment.PatientVisitId,
+            DoctorComment = latestTreatment.DoctorComment,
+            PatientFeedback = latestTreatment.PatientFeedback,
+            Allergies = latestTreatment.Allergies,
+            MapXray = latestTreatment.MapXray,
+            MapPrescription = latestTreatment.MapPrescription,
+            XrayFileName = string.IsNullOrEmpty(latestTreatment.MapXray) ? null : "X-Ray image",
+            PrescriptionFileName = string.IsNullOrEmpty(latestTreatment.MapPrescription) ? null : "Prescription image",
+            Treatments = latestTreatment.Treatments,
             VisitTotalAmount = visit?.TotalAmount,
             VisitReceivedAmount = visit?.ReceivedAmount,
             VisitBalance = visit?.Balance,
