@@ -204,7 +204,7 @@ namespace AttendanceManagement.Wpf.Components
             if (lower.Contains("must be the same") || (lower.Contains("confirm") && lower.Contains("same")))
                 return "New password and confirm password must be the same.";
 
-            if (lower.Contains("security key") && (lower.Contains("required") || lower.Contains("is required")))
+            if (lower.Contains("security key") && lower.Contains("required"))
                 return "Security key is required.";
 
             // Any message containing "invalid" or "expired" becomes the key message, even if it

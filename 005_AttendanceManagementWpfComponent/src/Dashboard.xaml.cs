@@ -36,7 +36,7 @@ namespace AttendanceManagement.Wpf.Components
             BtnReport.Visibility        = patVisibility;
             // Users and Change Password follow the patient flag, not a flag of their own, so
             // turning patient modules off hides them too.
-            BtnAddUser.Visibility       = patVisibility;
+            BtnUsers.Visibility         = patVisibility;
             BtnChangePassword.Visibility = patVisibility;
         }
 
@@ -91,7 +91,7 @@ namespace AttendanceManagement.Wpf.Components
             MainContentGrid.Children.Add(new Report());
         }
 
-        private void AddUser_Click(object sender, RoutedEventArgs e)
+        private void Users_Click(object sender, RoutedEventArgs e)
         {
             MainContentGrid.Children.Clear();
             MainContentGrid.Children.Add(new UserManagement());

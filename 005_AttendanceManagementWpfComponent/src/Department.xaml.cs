@@ -51,8 +51,7 @@ namespace AttendanceManagement.Wpf.Components
                 if (departments != null)
                 {
                     // Rows are ordered by Name. The default comparer puts null names first.
-                    var sortedDepartments = departments.OrderBy(d => d.Name).ToList();
-                    DepartmentGrid.ItemsSource = sortedDepartments;
+                    DepartmentGrid.ItemsSource = departments.OrderBy(d => d.Name).ToList();
                 }
             }
             catch (Exception ex)
@@ -64,23 +63,23 @@ namespace AttendanceManagement.Wpf.Components
 
         private async void AddDepartment_Click(object sender, RoutedEventArgs e)
         {
-            var addEmpWindow = new AddDepartmentWindow
+            var addDepartmentWindow = new AddDepartmentWindow
             {
                 Owner = Window.GetWindow(this)
             };
 
             // Only an accepted dialog sends anything; Cancel or closing the window leaves the
             // server untouched.
-            if (addEmpWindow.ShowDialog() == true)
+            if (addDepartmentWindow.ShowDialog() == true)
             {
-                var newEmp = addEmpWindow.NewDepartment;
+                var newDepartment = addDepartmentWindow.NewDepartment;
 
                 try
                 {
                     using var client = new HttpClient();
                     // Serialized with default options, so property names go out exactly as
                     // declared on the model.
-                    var json = JsonSerializer.Serialize(newEmp);
+                    var json = JsonSerializer.Serialize(newDepartment);
                     var content = new StringContent(json, Encoding.UTF8, "application/json");
 
                     // The same endpoint serves list, create and update. Delete adds the ID as a
@@ -116,10 +115,10 @@ namespace AttendanceManagement.Wpf.Components
         {
             // A row button's DataContext is that row's item. Any other sender or item type is
             // ignored.
-            if (sender is Button btn && btn.DataContext is Models.Department emp)
+            if (sender is Button btn && btn.DataContext is Models.Department department)
             {
                 var result = MessageBox.Show(
-                    $"Are you sure you want to delete {emp.Name}?",
+                    $"Are you sure you want to delete {department.Name}?",
                     "Confirm Delete",
                     MessageBoxButton.YesNo,
                     MessageBoxImage.Warning);
@@ -130,7 +129,7 @@ namespace AttendanceManagement.Wpf.Components
                     {
                         using var client = new HttpClient();
                         // The ID is placed in the URL as is, with no encoding.
-                        var response = await client.DeleteAsync($"{ApiConfig.Endpoints.GetDepartments}/{emp.ID}");
+                        var response = await client.DeleteAsync($"{ApiConfig.Endpoints.GetDepartments}/{department.ID}");
 
                         if (response.IsSuccessStatusCode)
                         {
@@ -157,27 +156,27 @@ namespace AttendanceManagement.Wpf.Components
 
         private async void EditDepartment_Click(object sender, RoutedEventArgs e)
         {
-            if (sender is Button btn && btn.DataContext is Models.Department emp)
+            if (sender is Button btn && btn.DataContext is Models.Department department)
             {
                 // The dialog is given the selected item to edit. What it returns is sent in full
                 // as the update.
-                var editWindow = new AddDepartmentWindow(emp) // 👈 ส่ง emp เข้าไปใน constructor
+                var editWindow = new AddDepartmentWindow(department) // 👈 ส่ง department เข้าไปใน constructor
                 {
                     Owner = Window.GetWindow(this)
                 };
 
                 if (editWindow.ShowDialog() == true)
                 {
-                    var updatedEmp = editWindow.NewDepartment;
+                    var updatedDepartment = editWindow.NewDepartment;
 
                     try
                     {
                         using var client = new HttpClient();
-                        var json = JsonSerializer.Serialize(updatedEmp);
+                        var json = JsonSerializer.Serialize(updatedDepartment);
                         var content = new StringContent(json, Encoding.UTF8, "application/json");
                         // The request goes to the collection URL, so the server can identify the
                         // department only from the body.
-                        var response = await client.PutAsync($"{ApiConfig.Endpoints.GetDepartments}", content);
+                        var response = await client.PutAsync(ApiConfig.Endpoints.GetDepartments, content);
 
                         if (response.IsSuccessStatusCode)
                         {

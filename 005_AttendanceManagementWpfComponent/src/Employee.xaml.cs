@@ -227,9 +227,7 @@ namespace AttendanceManagement.Wpf.Components
             window.Owner = Window.GetWindow(this);
             // ShowDialog blocks until the dialog closes. NewEmployee is read only when the result
             // is true, so a cancel or close sends nothing.
-            bool? dialogResult = window.ShowDialog();
-
-            if (dialogResult == true)
+            if (window.ShowDialog() == true)
             {
                 var newEmployee = window.NewEmployee;
 
@@ -364,9 +362,7 @@ namespace AttendanceManagement.Wpf.Components
 
             // The dialog receives the selected row. Whatever it returns in NewEmployee is sent as
             // the complete updated record.
-            bool? dialogResult = window.ShowDialog();
-
-            if (dialogResult == true)
+            if (window.ShowDialog() == true)
             {
                 var updatedEmployee = window.NewEmployee;
 
@@ -382,7 +378,7 @@ namespace AttendanceManagement.Wpf.Components
                     // The PUT goes to the collection URL without an ID, so the server must
                     // identify the employee from the body.
                     var response = await client.PutAsync(
-                        ApiConfig.Endpoints.GetEmployees ?? "",
+                        ApiConfig.Endpoints.GetEmployees,
                         content);
 
                     // An expired session discards this response too, even a successful one, before

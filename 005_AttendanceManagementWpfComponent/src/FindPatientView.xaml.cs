@@ -93,8 +93,7 @@ namespace AttendanceManagement.Wpf.Components
 
         private static HttpClient CreateAnonymousClient()
         {
-            var client = new HttpClient();
-            return client;
+            return new HttpClient();
         }
 
         /// <summary>

@@ -209,10 +209,10 @@ public partial class HomeView : UserControl
         // Starts at 1 rather than 0 so an all-zero or missing data set still divides safely; the
         // maxVal > 0 check further down then never fails here.
         double maxVal = 1;
-        foreach (var y in years)
+        foreach (var year in years)
             for (int m = 1; m <= 12; m++)
             {
-                if (byYearMonth.TryGetValue(y, out var monthDict) && monthDict.TryGetValue(m, out var c))
+                if (byYearMonth.TryGetValue(year, out var monthDict) && monthDict.TryGetValue(m, out var c))
                     maxVal = Math.Max(maxVal, c);
             }
 
@@ -230,19 +230,19 @@ public partial class HomeView : UserControl
         BarChartCanvas.Height = canvasH;
         const double top = 40;
 
-        for (int yIdx = 0; yIdx < years.Count; yIdx++)
+        for (int yearIndex = 0; yearIndex < years.Count; yearIndex++)
         {
-            int y = years[yIdx];
-            double groupLeft = leftMargin + yIdx * (groupWidth + gapBetweenYears);
+            int year = years[yearIndex];
+            double groupLeft = leftMargin + yearIndex * (groupWidth + gapBetweenYears);
             for (int month = 1; month <= 12; month++)
             {
                 int count = 0;
-                if (byYearMonth.TryGetValue(y, out var monthDict) && monthDict.TryGetValue(month, out var c))
+                if (byYearMonth.TryGetValue(year, out var monthDict) && monthDict.TryGetValue(month, out var c))
                     count = c;
                 double barH = maxVal > 0 ? (count / maxVal) * plotHeight : 0;
                 // Bars sit 11 apart, so month 12 starts at 121 and ends at 129, exactly filling
                 // groupWidth.
-                double barLeft = groupLeft + (month - 1) * 11 + 0; // 12 bars, ~8px wide, ~129px per year group
+                double barLeft = groupLeft + (month - 1) * 11; // 12 bars, ~8px wide, ~129px per year group
                 double barTop = top + plotHeight - barH;
                 // Height is at least 1 so a zero month still shows a sliver in its month colour.
                 var rect = new Rectangle { Width = 8, Height = Math.Max(1, barH), Fill = new SolidColorBrush(MonthColors[month - 1]) };
@@ -267,7 +267,7 @@ public partial class HomeView : UserControl
             }
             var yearLabel = new TextBlock
             {
-                Text = y.ToString(),
+                Text = year.ToString(),
                 FontSize = 11,
                 FontWeight = FontWeights.SemiBold,
                 Foreground = new SolidColorBrush(Color.FromRgb(50, 50, 50))
@@ -479,10 +479,9 @@ public partial class HomeView : UserControl
                 ShowChartError($"Failed ({(int)response.StatusCode})");
                 return;
             }
-            // The null check below is redundant after ?? but harmless; an empty list shows "No
-            // data" instead of an empty grid of years.
+            // An empty list shows "No data" instead of an empty grid of years.
             var list = System.Text.Json.JsonSerializer.Deserialize<List<PatientsVisitedByMonthItem>>(body, JsonOptions) ?? new List<PatientsVisitedByMonthItem>();
-            if (list == null || list.Count == 0)
+            if (list.Count == 0)
             {
                 ShowChartError("No data");
                 return;

@@ -133,7 +133,7 @@ namespace AttendanceManagement.Wpf.Components
                     var data = JsonSerializer.Deserialize<NfcEmployeeResponse>(json, new JsonSerializerOptions { PropertyNameCaseInsensitive = true });
                     if (data != null)
                     {
-                        await PunchByCardUid(client, cardUid, data.EmpId);
+                        await PunchByCardUid(client, cardUid);
                         return;
                     }
 
@@ -176,7 +176,7 @@ namespace AttendanceManagement.Wpf.Components
             }
         }
 
-        private async Task PunchByCardUid(HttpClient client, string cardUid, int empId)
+        private async Task PunchByCardUid(HttpClient client, string cardUid)
         {
             var punchPayload = new { cardUid = cardUid };
             var punchContent = new StringContent(JsonSerializer.Serialize(punchPayload), Encoding.UTF8, "application/json");
@@ -286,9 +286,7 @@ namespace AttendanceManagement.Wpf.Components
             try
             {
                 using var client = CreateAuthenticatedClient();
-                // An empId of 0 is passed here, and PunchByCardUid never reads that argument, so
-                // the punch is identified only by the card UID in the payload.
-                await PunchByCardUid(client, _lastCardUidForMap!, 0);
+                await PunchByCardUid(client, _lastCardUidForMap!);
                 MapCardPanel.Visibility = Visibility.Collapsed;
                 BtnPunchAfterMap.Visibility = Visibility.Collapsed;
                 // The UID is cleared only after PunchByCardUid returns without throwing. A failed
